@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+using UniRx;
+using UniRx.Triggers;
+
+public class GameObjectPool : GenericPool<GameObject>
+{
+    
+}

@@ -1,0 +1,91 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
+using UniRx;
+using System;
+
+public class PlayServicesStorage : MonoBehaviour {
+    
+	const string kBlob_1_name = "bunnyRunBlob1";
+
+	// Private
+	ISavedGameMetadata _savedGame = null;
+	Subject<byte[]> _gameLoaded = new Subject<byte[]>();
+
+	// Use this for initialization
+	void Start()
+	{
+	}
+
+    public IObservable<byte[]> LoadGameData()
+    {
+        Open(kBlob_1_name);
+
+		return _gameLoaded.AsObservable();
+    }
+
+	void Open(string filename)
+	{
+		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+		
+		savedGameClient.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork,
+			ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpened);
+	}
+
+	public void OnSavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata game)
+	{
+		if (status == SavedGameRequestStatus.Success)
+		{
+			_savedGame = game;
+			Load();
+		}
+	}
+
+	void Load()
+	{
+		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+
+		savedGameClient.ReadBinaryData(_savedGame, OnSavedGameDataRead);
+	}
+
+	public void OnSavedGameDataRead(SavedGameRequestStatus status, byte [] data)
+	{
+		if (status == SavedGameRequestStatus.Success)
+		{
+            _gameLoaded.OnNext(data);
+        }
+        else
+		{
+            _gameLoaded.OnNext(null);
+        }
+	}
+
+	public void Save(byte[] savedData)
+	{
+		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+		
+        SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
+        builder = builder.WithUpdatedDescription("Saved game at " + DateTime.Now);
+        SavedGameMetadataUpdate updatedMetadata = builder.Build();
+		
+        // commit data in blind to the cloud
+        savedGameClient.CommitUpdate(_savedGame, updatedMetadata, savedData, OnSavedGameWritten);
+	}
+
+	public void OnSavedGameWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
+	{
+		if (status == SavedGameRequestStatus.Success)
+		{
+			_savedGame = game;
+		}
+	}
+
+	public void Delete(string filename = kBlob_1_name)
+	{
+		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+		
+		savedGameClient.Delete(_savedGame);
+	}
+}
