@@ -40,7 +40,7 @@ public class Admob : MonoBehaviour
 	/// Each call adds another subscription that is never disposed here. A true value hides the ad
 	/// and a false value shows it.
 	/// </summary>
-	public void SetGameStateChanged(UniRx.IObservable<bool> onGameStateChanged)
+	public void SetGameStateChanged(IObservable<bool> onGameStateChanged)
 	{
 		onGameStateChanged.Subscribe((x) =>
 		{

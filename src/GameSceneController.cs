@@ -92,7 +92,7 @@ public class GameSceneController : MonoBehaviour {
     void Start () {
         Login();
         SetupOneSignal();
-        _navbar.Hide(immediately: true);
+        _navbar.Hide();
         StartCoroutine(WaitForStoryAnimationToComplete());
 
         _androidGO.SetActive(true);
@@ -141,6 +141,8 @@ public class GameSceneController : MonoBehaviour {
         });
         _purchaseMgr.OnGrantPurchase.Subscribe(_playerGameData.HandlePurchase);
         _purchaseMgr.OnRestorePurchase.Subscribe(_playerGameData.HandleRestore);
+        _adMob.SetGameStateChanged(GameStateChanged);
+        _statsPanel.Init(GameStateChanged, _gameStats, _playerGameData, _gameCtrl.OnDistanceTravelledChanged, _gameCtrl.OnScrollSpeedChanged);
     }
 
     public void Login() {
@@ -211,7 +213,7 @@ public class GameSceneController : MonoBehaviour {
            StartCoroutine(_achievements.UpdateAchievements(_gameStats, _playerGameData)); 
         }
          
-        _playerGameData.UpdatePlayerStats(gameStats: _gameStats, localSavingOnly: !loggedIn);
+        _playerGameData.UpdatePlayerStats(stats: _gameStats, isLocal: !loggedIn);
      
 
 
@@ -242,7 +244,7 @@ public class GameSceneController : MonoBehaviour {
         var end = false;
         if (index == GameConstants.kLives - 1) {
             end = true;
-            _gameCtrl.StopScrolling(endIt: end);
+            _gameCtrl.StopScrolling(allLivesLost: end);
         } else {
             _gameCtrl.PauseScrolling();
             LeanTween.delayedCall(0.1f, _ => {
@@ -287,7 +289,7 @@ public class GameSceneController : MonoBehaviour {
         _gameCtrl.PlayTutorialTransition().Do(_ => {
             _camCtrl.ReverseHitDrag();
         }).Subscribe(_ => {
-            _gameCtrl.StopScrolling(endIt: false);
+            _gameCtrl.StopScrolling(allLivesLost: false);
             StartGame();
         });
     }
@@ -295,12 +297,12 @@ public class GameSceneController : MonoBehaviour {
     private void OnApplicationFocus(bool focus) {
         if (focus && !GlobalGameState.isTutorial && _gameCtrl.GetScrollState() == ScrollState.eScrollState_Play) {
             _pausePlayCountdown.gameObject.SetActive(true);
-            _gameCtrl.OnAppResume(setToPause: true);
+            _gameCtrl.OnAppResume(shouldPause: true);
             _scoreText.Hide();
             LeanTween.delayedCall(1f, () => {
                 _pausePlayCountdown.Run().Subscribe(_ => {
                     LeanTween.delayedCall(1f, () => {
-                        _gameCtrl.OnAppResume(setToPause: false);
+                        _gameCtrl.OnAppResume(shouldPause: false);
                         _scoreText.Show();
                     });
                 });

@@ -26,7 +26,7 @@ public class UIStorePanel : UIPanel {
         // Items are added in ambience order, so _items[i] always matches ambience i. UpdateItems
         // depends on this.
         for(int i = 0; i < _ambienceMgr.AmbienceCount; ++i) {
-            var go = Object.Instantiate(_itemPF);
+            var go = Instantiate(_itemPF);
             // Assigning parent keeps the world transform, so scale is reset to one under the
             // wrapper.
             go.transform.parent = _storeItemWrapperGO.transform;

@@ -1,0 +1,7 @@
+using System;
+
+public interface ILeaderboard
+{
+	void UpdateScore(UInt64 score);
+	void ShowUI();
+}

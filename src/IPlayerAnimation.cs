@@ -1,0 +1,4 @@
+public interface IPlayerAnimation
+{
+	void SetActionTimeScale(float ts);
+}
