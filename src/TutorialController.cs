@@ -310,7 +310,7 @@ public class TutorialController : MonoBehaviour
                     });
                 });
 			    AnimateArrows(TutorialStep.keLearnJump);
-			    _gameStats.OnObstacleClearCountUpdated.Where(_ => GlobalGameState.isTutorial).Subscribe(x => {
+			    _gameStats.OnObstacleClearCountUpdated.Where(_ => GlobalGameState.isTutorial).First().Subscribe(x => {
                     LeanTween.delayedCall(kNextStepDelay, () => {
                         if (null != _obstacle)
                         {
@@ -334,7 +334,7 @@ public class TutorialController : MonoBehaviour
                     });
                 });
 			    AnimateArrows(TutorialStep.keLearnSlide);
-			    _gameStats.OnObstacleClearCountUpdated.Where(_ => GlobalGameState.isTutorial).Subscribe(_ => {
+			    _gameStats.OnObstacleClearCountUpdated.Where(_ => GlobalGameState.isTutorial).First().Subscribe(_ => {
                     LeanTween.delayedCall(kNextStepDelay, () => {
                         if (null != _obstacle)
                         {

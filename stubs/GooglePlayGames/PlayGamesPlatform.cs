@@ -1,7 +1,7 @@
 // Stand-in for Google Play Games with Unity's Social API, a sign-in service with leaderboards,
 // achievements and saved games. Sign-in succeeds, or refuses with the reason in the environment
 // variable SIGNIN_REFUSE, on a later frame; scores and achievements are kept and printed; saved
-// games are files in the data folder.
+// games are files in the data folder. Like the real service, it answers on later frames.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,11 +93,14 @@ namespace GooglePlayGames
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             if (!File.Exists(PathOf(filename))) File.WriteAllBytes(PathOf(filename), new byte[0]);
-            callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename });
+            UnityEngine.Engine.Later(() => callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename }));
         }
 
-        public void ReadBinaryData(ISavedGameMetadata game, Action<SavedGameRequestStatus, byte[]> callback) =>
-            callback(SavedGameRequestStatus.Success, File.ReadAllBytes(PathOf(game.Filename)));
+        public void ReadBinaryData(ISavedGameMetadata game, Action<SavedGameRequestStatus, byte[]> callback)
+        {
+            var data = File.ReadAllBytes(PathOf(game.Filename));
+            UnityEngine.Engine.Later(() => callback(SavedGameRequestStatus.Success, data));
+        }
 
         public void CommitUpdate(ISavedGameMetadata game, SavedGameMetadataUpdate update, byte[] data,
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)

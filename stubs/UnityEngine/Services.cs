@@ -116,7 +116,11 @@ namespace UnityEngine
     {
         static readonly List<string> _layers = new List<string>();
         /// <summary>The host registers the project's layer names; an unknown name gives -1.</summary>
-        public static int Add(string name) { _layers.Add(name); return _layers.Count - 1; }
+        public static int Add(string name)
+        {
+            if (!_layers.Contains(name)) _layers.Add(name);
+            return _layers.IndexOf(name);
+        }
         public static int NameToLayer(string name) => _layers.IndexOf(name);
     }
 
