@@ -44,30 +44,34 @@ public class Host
         var s = Scene;
         var words = button.Split(' ');
         var item = words.Length > 1 ? s.StoreItems.GetChild(int.Parse(words[1]) - 1).GetComponent<BunnyStoreItem>() : null;
+        var navbar = s.Navbar.gameObject.activeSelf;
         switch (words[0])
         {
-            case "play": s.Scene.StartGame(); break;
+            case "play" when navbar: s.Scene.StartGame(); break;
             case "menu": s.Scene.GoToMainMenu(); break;
             case "replay-tutorial": s.Scene.ReplayTutorial(); break;
-            case "leaderboard": s.Navbar.ShowLeaderboard(); break;
-            case "achievements": s.Navbar.ShowAchievements(); break;
-            case "settings": s.Navbar.ShowSettings(); break;
-            case "store": s.Navbar.ShowStore(); break;
+            case "leaderboard" when navbar: s.Navbar.ShowLeaderboard(); break;
+            case "achievements" when navbar: s.Navbar.ShowAchievements(); break;
+            case "settings" when navbar: s.Navbar.ShowSettings(); break;
+            case "store" when navbar: s.Navbar.ShowStore(); break;
             case "close":
                 new UIPanel[] { s.Unlock, s.Revive, s.Login, s.Settings, s.Store }.FirstOrDefault(p => p.gameObject.activeSelf)?.Hide();
                 break;
-            case "login": s.Login.OnLogin(); break;
-            case "revive": s.Revive.AttemptRevive(); break;
-            case "choose": item.ChooseAmbience(); break;
-            case "unlock": item.TryUnlock(); break;
-            case "confirm": s.Unlock.Onunlock(); break;
+            case "login" when s.Login.gameObject.activeSelf: s.Login.OnLogin(); break;
+            case "revive" when s.Revive.gameObject.activeSelf: s.Revive.AttemptRevive(); break;
+            case "choose" when Shown(item, "Open"): item.ChooseAmbience(); break;
+            case "unlock" when Shown(item, "Locked"): item.TryUnlock(); break;
+            case "confirm" when s.Unlock.gameObject.activeSelf: s.Unlock.Onunlock(); break;
             case "remove-ads": s.Purchases.BuyRemoveAds(); break;
             case "restore": s.Purchases.RestorePurchases(); break;
             case "stats": s.Stats.ToggleControlPanel(); break;
             case "fruit": s.Stats.ToggleCollectables(); break;
-            default: Console.WriteLine("unknown button: " + button); break;
+            default: Console.WriteLine("no such button shown: " + button); break;
         }
     }
+
+    static bool Shown(Component item, string button) =>
+        Enumerable.Range(0, item.transform.childCount).Any(i => item.transform.GetChild(i).gameObject.activeSelf && item.transform.GetChild(i).name == button);
 
     /// <summary>What the screen shows: texts and images, open panels, obstacles in view, the
     /// rabbit's animation and the camera.</summary>

@@ -93,11 +93,11 @@ public class GenericPool<T> : MonoBehaviour, IObjectPool<T>
     {
         if(poolType == PoolType.eUsed)
         {
-            _usedPool.ForEach(action);
+            _usedPool.ToList().ForEach(action);
         }
         else if(poolType == PoolType.eFree)
         {
-            _freePool.ForEach(action);
+            _freePool.ToList().ForEach(action);
         }
     }
 
