@@ -228,6 +228,7 @@ public class PlayerGameData {
 		for(int i = 0; i < amb.ItemsToUnlockLength; i++) {
 			UnlockReq req = amb.GetItemsToUnlock(i);
 			_collectables[(int)req.Fruit] -= req.Count;
+			PlayerPrefs.SetInt(string.Format("{0},{1}", kCollectables, req.Fruit), (int)_collectables[(int)req.Fruit]);
 		}
 
 		PlayerPrefs.SetInt(kUnlockAmbCount, _ambienceUnlocked.Count);

@@ -65,11 +65,12 @@ namespace UnityEngine
 
     public static class QualitySettings { public static int vSyncCount; }
 
-    /// <summary>Kept in prefs.txt in the data folder; Save writes it.</summary>
+    /// <summary>Kept in prefs.txt in the data folder, read again at each start; Save writes it.</summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, string> _prefs;
         static string _file;
+        static PlayerPrefs() { Engine.Unloaded += () => _file = null; }
 
         static Dictionary<string, string> Prefs
         {
