@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
         Engine.Unload();
         System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         System.Environment.SetEnvironmentVariable("SIGNIN_REFUSE", null);
+        (Screen.width, Screen.height) = (1920, 1080);
         GlobalGameState.isTutorial = false;
         GlobalGameState.ShouldShowCollectables = true;
         typeof(PurchaseManager).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -58,6 +59,12 @@ public abstract class GameTest : IDisposable
     protected static GameObject Shown(string name) => Engine.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
     protected static string Text(string name) => Shown(name)?.GetComponent<Text>()?.text;
     protected string Pref(string key) => File.ReadAllLines(Path.Combine(DataDir, "prefs.txt")).FirstOrDefault(l => l.StartsWith(key + "="))?.Split('=')[1];
+
+    /// <summary>Runs frames until the condition holds, for ten seconds at the most.</summary>
+    protected static void Until(Func<bool> condition)
+    {
+        for (var end = Time.time + 10; !condition(); Engine.Frame()) Assert.True(Time.time < end, "timed out");
+    }
 
     /// <summary>Plays as a player would: a pinch in for a ground obstacle, out for an air one, as
     /// it comes near the rabbit.</summary>

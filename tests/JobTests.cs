@@ -39,7 +39,10 @@ public class JobTests : GameTest
         Assert.Equal("Pinch-in to jump...", Text("Tutorial Message"));
         Do("pinch in", "wait 3.5", "touch", "wait 0.5", "pinch out", "wait 6.6");
         Assert.Equal("Hitting them hurts!", Text("Tutorial Message"));
+        var completions = 0;
+        Engine.Objects.First(o => o.name == "Tutorial").GetComponent<TutorialController>().OnTutorialComplete.Subscribe(_ => completions++);
         Auto(12);
+        Assert.Equal(1, completions);
         Assert.Equal("1", Pref("kTutorial"));
         Assert.False(GlobalGameState.isTutorial);
         Assert.Equal("0", Text("Score"));
