@@ -58,6 +58,10 @@ public class DebugStatsPanel : MonoBehaviour {
             _gameJumpsText.text = _gs.Jumps.ToString();
         });
 
+        _gs.OnPlayerHitCountUpdated.Subscribe(x => {
+            _gameHitsText.text = x.ToString();
+        });
+
         distanceChanged.Subscribe(d => {
             // Mathf.RoundToInt rounds halves to even, so 12.5 shows as 12 and 13.5 as 14.
             _gameDistanceText.text = Mathf.RoundToInt(d).ToString();

@@ -1,5 +1,3 @@
-using UniRx;
-
 public enum PlayerActionState
 {
 	kePlayerNone,

@@ -204,6 +204,7 @@ public class PlayerGameData {
 			_collectables[i] = LoadInt(k);
 		}
 		_hasCompletedTutorial = (int)LoadInt(kTutorialStep);
+		_blockAds = LoadInt(kBlockAds) == 1;
 		_currentAmbienceId = LoadInt(kCurrentAmbience);
 		_ambienceUnlocked.Clear();
 		var totalUnlocked = LoadInt(kUnlockAmbCount);

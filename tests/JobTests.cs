@@ -78,6 +78,7 @@ public class JobTests : GameTest
         Assert.True(Camera.main.transform.position.x > 0);
         Assert.Contains("[vibrate]", Out.ToString());
         Assert.Contains("[sound] hit", Out.ToString());
+        Assert.Equal("1", Text("Run Hits"));
         Do("wait 4");
         Assert.Equal(PlayerAnimation.kDieAnimation, S.Ambience.Rabbit.GetComponent<SkeletonAnimation>().AnimationName);
         Assert.Equal(3ul, S.Game.GetGameStats().Hits);
@@ -219,8 +220,12 @@ public class JobTests : GameTest
         Assert.Equal("Purchase failed!", Text("Toast Message"));
         Assert.False(S.Game.GetPlayerGameData().BlockAds);
         S.Purchases.ProcessPurchase(new PurchaseEventArgs(new Product(PurchaseManager.kRemoveAds, ProductType.NonConsumable)));
-        Assert.True(S.Game.GetPlayerGameData().BlockAds);
         Assert.Equal("1", Pref("BlockAds"));
+        Engine.Unload();
+        System.Environment.SetEnvironmentVariable("SIGNIN_REFUSE", "offline");
+        Host = new Host();
+        Do("wait 1");
+        Assert.True(S.Game.GetPlayerGameData().BlockAds);
     }
 
     [Fact]

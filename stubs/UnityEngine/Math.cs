@@ -115,6 +115,5 @@ namespace UnityEngine
         static System.Random _rng = new System.Random(0);
         public static void InitState(int seed) { _rng = new System.Random(seed); }
         public static int Range(int min, int max) => max <= min ? min : _rng.Next(min, max);
-        public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);
     }
 }
