@@ -32,12 +32,12 @@ public class Host
     {
         foreach (var (d, phase) in new[] { (from, TouchPhase.Began), (to, TouchPhase.Moved), (to, TouchPhase.Canceled) })
         {
-            Input.Set(new[] { Thumb(0, 960 - d / 2, phase), Thumb(1, 960 + d / 2, phase) });
+            Input.Set(new[] { Thumb(960 - d / 2, phase), Thumb(960 + d / 2, phase) });
             Engine.Frame();
         }
     }
 
-    static Touch Thumb(int id, float x, TouchPhase phase) => new Touch { fingerId = id, position = new Vector2(x, 300), phase = phase };
+    static Touch Thumb(float x, TouchPhase phase) => new Touch { position = new Vector2(x, 300), phase = phase };
 
     void Press(string button)
     {

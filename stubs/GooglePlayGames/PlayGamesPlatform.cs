@@ -127,8 +127,8 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
-    public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
+    public enum DataSource { ReadCacheOrNetwork }
+    public enum ConflictResolutionStrategy { UseLongestPlaytime }
 
     public class PlayGamesClientConfiguration
     {
@@ -142,7 +142,7 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    public enum SavedGameRequestStatus { Success = 1, InternalError = -2, BadInputError = -4 }
+    public enum SavedGameRequestStatus { Success = 1, BadInputError = -4 }
 
     public interface ISavedGameMetadata { string Filename { get; } }
 

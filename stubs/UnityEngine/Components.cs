@@ -84,11 +84,10 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; Debug.Log($"[sound] {clip?.name}{(loop ? " (loop)" : "")}"); }
+        public void Play() { Debug.Log($"[sound] {clip?.name}{(loop ? " (loop)" : "")}"); }
         public void PlayOneShot(AudioClip c, float v) { Debug.Log($"[sound] {c?.name}"); }
-        public void Pause() { isPlaying = false; Debug.Log($"[sound] pause {clip?.name}"); }
-        public void Stop() { isPlaying = false; }
+        public void Pause() { Debug.Log($"[sound] pause {clip?.name}"); }
+        public void Stop() { }
     }
 
     public class Canvas : Behaviour { }

@@ -111,7 +111,6 @@ namespace UnityEngine
         internal bool _awoken, _started;
         public GameObject gameObject => _go;
         public Transform transform => _go.transform;
-        public string tag { get => _go.tag; set => _go.tag = value; }
         public override string name { get => _go.name; set => _go.name = value; }
         public T GetComponent<T>() => _go.GetComponent<T>();
     }
