@@ -89,7 +89,7 @@ public class Host
         var obstacles = all.Where(o => o.layer == LayerMask.NameToLayer("Obstacles_Group_1"));
         Console.WriteLine("  obstacles: " + string.Join(", ", obstacles.Select(o => $"{o.name} at x {o.transform.position.x:0.#}")));
         var rabbit = all.Select(o => o.GetComponent<SkeletonAnimation>()).FirstOrDefault(a => a != null);
-        if (rabbit != null) Console.WriteLine($"  rabbit: {rabbit.AnimationName} (alpha {rabbit.Skeleton.A:0.##}) at {rabbit.transform.position}");
+        if (rabbit != null) Console.WriteLine($"  rabbit {rabbit.name}: {rabbit.AnimationName} (alpha {rabbit.Skeleton.A:0.##}) at {rabbit.transform.position}");
         var cam = Camera.main;
         Console.WriteLine($"  camera: {cam.transform.position} size {cam.orthographicSize:0.##}");
     }
