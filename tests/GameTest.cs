@@ -12,7 +12,7 @@ using Xunit;
 /// scene as the example host does and the test drives it with the host's commands.</summary>
 public abstract class GameTest : IDisposable
 {
-    protected readonly string DataDir = Directory.CreateTempSubdirectory("bunnyrun").FullName;
+    protected readonly string DataDir = Directory.CreateTempSubdirectory("rabbit-runner").FullName;
     protected readonly StringWriter Out = new StringWriter();
     readonly TextWriter _console = Console.Out;
     protected Host Host;

@@ -55,7 +55,7 @@ namespace UnityEngine
             {
                 var dir = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR");
                 if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".bunnyrun");
+                    dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".rabbit-runner");
                 Directory.CreateDirectory(dir);
                 return dir;
             }
