@@ -31,10 +31,14 @@ public class Host
     static void Gesture(float from, float to)
     {
         foreach (var (d, phase) in new[] { (from, TouchPhase.Began), (to, TouchPhase.Moved), (to, TouchPhase.Canceled) })
-        {
-            Input.Set(new[] { Thumb(960 - d / 2, phase), Thumb(960 + d / 2, phase) });
-            Engine.Frame();
-        }
+            Thumbs(d, phase);
+    }
+
+    /// <summary>One frame with two thumbs that far apart, in that phase.</summary>
+    public static void Thumbs(float distance, TouchPhase phase)
+    {
+        Input.Set(new[] { Thumb(960 - distance / 2, phase), Thumb(960 + distance / 2, phase) });
+        Engine.Frame();
     }
 
     static Touch Thumb(float x, TouchPhase phase) => new Touch { position = new Vector2(x, 300), phase = phase };

@@ -28,12 +28,6 @@ public class SceneRulesTests : GameTest
         Assert.True(Engine.Objects.Where(o => o.layer == LayerMask.NameToLayer("Obstacles_Group_1")).All(o => !o.activeSelf));
     }
 
-    static void Thumbs(float distance, TouchPhase phase)
-    {
-        Input.Set(new[] { new Touch { position = new Vector2(960 - distance / 2, 300), phase = phase }, new Touch { position = new Vector2(960 + distance / 2, 300), phase = phase } });
-        Engine.Frame();
-    }
-
     [Fact]
     public void APinchReadsInAndOutNotBelowTheThresholdAndOnlyACancelledTouchResetsIt()
     {
@@ -42,18 +36,18 @@ public class SceneRulesTests : GameTest
         var pinches = new List<bool>();
         Engine.Objects.First(o => o.name == "Input").GetComponent<TouchController>().OnPinchGesture.Subscribe(pinches.Add);
         Do("pinch in", "pinch out");
-        Thumbs(400, TouchPhase.Began);
-        Thumbs(360, TouchPhase.Moved);
-        Thumbs(360, TouchPhase.Canceled);
+        Host.Thumbs(400, TouchPhase.Began);
+        Host.Thumbs(360, TouchPhase.Moved);
+        Host.Thumbs(360, TouchPhase.Canceled);
         Assert.Equal(new[] { true, false }, pinches);
 
-        Thumbs(400, TouchPhase.Began);
-        Thumbs(300, TouchPhase.Moved);
-        Thumbs(300, TouchPhase.Ended);
-        Thumbs(400, TouchPhase.Began);
-        Thumbs(300, TouchPhase.Moved);
+        Host.Thumbs(400, TouchPhase.Began);
+        Host.Thumbs(300, TouchPhase.Moved);
+        Host.Thumbs(300, TouchPhase.Ended);
+        Host.Thumbs(400, TouchPhase.Began);
+        Host.Thumbs(300, TouchPhase.Moved);
         Assert.Equal(3, pinches.Count);
-        Thumbs(300, TouchPhase.Canceled);
+        Host.Thumbs(300, TouchPhase.Canceled);
         Do("pinch in");
         Assert.Equal(new[] { true, false, true, true }, pinches);
     }
