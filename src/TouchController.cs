@@ -41,8 +41,8 @@ public class TouchController : MonoBehaviour
     float pinchDistance(Touch[] ts)
     {
         // Reset at phase change
-        if (ts[0].phase == TouchPhase.Canceled ||
-            ts[1].phase == TouchPhase.Canceled) return kPinchGestureReset;
+        if (ts[0].phase == TouchPhase.Canceled || ts[0].phase == TouchPhase.Ended ||
+            ts[1].phase == TouchPhase.Canceled || ts[1].phase == TouchPhase.Ended) return kPinchGestureReset;
 
         return Mathf.Abs(ts[0].position.x - ts[1].position.x);
     }

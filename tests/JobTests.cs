@@ -216,7 +216,7 @@ public class JobTests : GameTest
     public void RemoveAds_TheStoreAnswersUnpaidAndAGrantedPurchaseBlocksAdsAndIsSaved()
     {
         Menu();
-        Do("press remove-ads", "wait 0.5");
+        Do("press settings", "wait 1", "press remove-ads", "wait 0.5");
         Assert.Equal("Purchase failed!", Text("Toast Message"));
         Assert.False(S.Game.GetPlayerGameData().BlockAds);
         S.Purchases.ProcessPurchase(new PurchaseEventArgs(new Product(PurchaseManager.kRemoveAds, ProductType.NonConsumable)));

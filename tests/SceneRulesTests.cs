@@ -29,7 +29,7 @@ public class SceneRulesTests : GameTest
     }
 
     [Fact]
-    public void APinchReadsInAndOutNotBelowTheThresholdAndOnlyACancelledTouchResetsIt()
+    public void APinchReadsInAndOutNotBelowTheThresholdAndAnEndedOrACancelledTouchResetsIt()
     {
         Start();
         Do("wait 0.1");
@@ -43,13 +43,16 @@ public class SceneRulesTests : GameTest
 
         Host.Thumbs(400, TouchPhase.Began);
         Host.Thumbs(300, TouchPhase.Moved);
-        Host.Thumbs(300, TouchPhase.Ended);
         Host.Thumbs(400, TouchPhase.Began);
         Host.Thumbs(300, TouchPhase.Moved);
         Assert.Equal(3, pinches.Count);
-        Host.Thumbs(300, TouchPhase.Canceled);
-        Do("pinch in");
-        Assert.Equal(new[] { true, false, true, true }, pinches);
+        foreach (var lift in new[] { TouchPhase.Ended, TouchPhase.Canceled })
+        {
+            Host.Thumbs(300, lift);
+            Host.Thumbs(400, TouchPhase.Began);
+            Host.Thumbs(300, TouchPhase.Moved);
+        }
+        Assert.Equal(new[] { true, false, true, true, true }, pinches);
     }
 
     [Fact]
