@@ -194,8 +194,10 @@ public class AmbienceManager : MonoBehaviour
 
     public void ChangeAmbience(Ambience ambience)
     {
-        if (_userAmbience != ambience)
-            DestroyAmbience();
+        if (_userAmbience == ambience)
+            return;
+
+        DestroyAmbience();
 
         _userAmbience = ambience;
         LoadEnvironment(ambience);

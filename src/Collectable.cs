@@ -31,6 +31,7 @@ public class Collectable : MonoBehaviour
         ob.Where(x => x == _bc2d)
             .Subscribe(_ =>
             {
+                LeanTween.cancel(gameObject);
                 LeanTween.scale(gameObject,
                         new Vector3(0.0f, 0.0f, 0.0f), 0.5f)
                     .setOnStart(() => { _bc2d.enabled = false; })
@@ -41,6 +42,8 @@ public class Collectable : MonoBehaviour
 
     private void OnEnable()
     {
+        LeanTween.cancel(gameObject);
+
         // random chance of appearance
         var prob = UnityEngine.Random.Range(1, 10);
 

@@ -95,6 +95,7 @@ public class Digger : MonoBehaviour {
 
 		//The effect is created when the collider on the player is triggered
 		_updateObservable.Zip (DigObservable (), (unit, st) => st)
+			.Where (st => st == EffectState.keActive)
 			.Subscribe (_ => {
 				AddDigEffect();
 			}).AddTo(gameObject);

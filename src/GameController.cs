@@ -275,7 +275,7 @@ public class GameController : MonoBehaviour
 
 	public void PauseScrolling()
 	{
-		SetScrollState (ScrollState.eScrollState_Stop);
+		SetScrollState (ScrollState.eScrollState_Pause);
 		_player.GetPlayerControl().ListenToControlInput(false);
 	}
 

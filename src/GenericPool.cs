@@ -82,7 +82,7 @@ public class GenericPool<T> : MonoBehaviour, IObjectPool<T>
     {
         if(_usedPool.Contains(item))
         {
-            _willRelease.OnNext(item);
+            _willAdd.OnNext(item);
             _usedPool.Remove(item);            
         }
         _freePool.Add(item);

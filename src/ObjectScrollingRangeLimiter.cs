@@ -103,7 +103,7 @@ public class ObjectScrollingRangeLimiter : MonoBehaviour
 
 		if (_objectPool.Count(PoolType.eFree) > 0)
 		{
-			if (_addToTheEnd)
+			if (_addToTheEnd && _objectPool.Count(PoolType.eUsed) > 0)
 			{
 				var last = _objectPool.Count(PoolType.eUsed);
 				var obj = _objectPool.ObjectAt(PoolType.eUsed, last -1);

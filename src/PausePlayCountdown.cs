@@ -10,8 +10,8 @@ public class PausePlayCountdown : MonoBehaviour {
 
 	private RectTransform[] _bulbRectTransforms;
 	
-	private Color _startColor = new Color(227, 0, 0);
-	private Color _endColor = new Color(0, 255, 0);
+	private Color _startColor = new Color(227/255f, 0, 0);
+	private Color _endColor = new Color(0, 1, 0);
 
 	private float _originalScale = 0.75f;
 

@@ -41,6 +41,10 @@ public class PlayServicesStorage : MonoBehaviour {
 			_savedGame = game;
 			Load();
 		}
+		else
+		{
+			_gameLoaded.OnNext(null);
+		}
 	}
 
 	void Load()
@@ -69,6 +73,20 @@ public class PlayServicesStorage : MonoBehaviour {
         SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
         builder = builder.WithUpdatedDescription("Saved game at " + DateTime.Now);
         SavedGameMetadataUpdate updatedMetadata = builder.Build();
+
+		// With no saved game open yet, as after a sign-in from the login panel, it is opened first.
+		if (_savedGame == null)
+		{
+			savedGameClient.OpenWithAutomaticConflictResolution(kBlob_1_name, DataSource.ReadCacheOrNetwork,
+				ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => {
+					if (status == SavedGameRequestStatus.Success)
+					{
+						_savedGame = game;
+						Save(savedData);
+					}
+				});
+			return;
+		}
 		
         // commit data in blind to the cloud
         savedGameClient.CommitUpdate(_savedGame, updatedMetadata, savedData, OnSavedGameWritten);
@@ -86,6 +104,10 @@ public class PlayServicesStorage : MonoBehaviour {
 	{
 		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
 		
-		savedGameClient.Delete(_savedGame);
+		savedGameClient.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork,
+			ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => {
+				if (status == SavedGameRequestStatus.Success)
+					savedGameClient.Delete(game);
+			});
 	}
 }

@@ -100,11 +100,11 @@ public class Player : MonoBehaviour {
 
 			newJumpTime = GameConstants.kJumpTimeStart - jumpTimeDiff;
 			newFlyTime = GameConstants.kFlyTimeStart - flyTimeDiff;
-
-			_playerControl.SetJumpTime(newJumpTime);
-			_playerControl.SetFlyTime(newFlyTime);
-			_playerAnimation.SetActionTimeScale(	GameConstants.kJumpSlideAnimationTimeDuration / (newJumpTime + newFlyTime) );
 		}
+
+		_playerControl.SetJumpTime(newJumpTime);
+		_playerControl.SetFlyTime(newFlyTime);
+		_playerAnimation.SetActionTimeScale(	GameConstants.kJumpSlideAnimationTimeDuration / (newJumpTime + newFlyTime) );
 	}
 	
 	public void SetNeedsObstacles(bool needsObstacles, bool completeScroll = false) {
@@ -139,7 +139,7 @@ public class Player : MonoBehaviour {
 				.Where(IsTragetLayer)
 				.First()
 					.Subscribe(col=> { 
-						_playerRunDisposables.Dispose(); 
+						_playerRunDisposables.Clear(); 
 						_objectScrolling.SetScrollState(ScrollState.eScrollState_Stop); 
 						StartObstacleScrolling();
 					}).AddTo(this);
@@ -158,7 +158,7 @@ public class Player : MonoBehaviour {
 			.OnTriggerExit2DAsObservable()
 				.Where(x=> x.gameObject.layer == this.gameObject.layer)
 					.First()
-						.Do(_=> { _playerRunDisposables.Dispose(); _AtStart.OnNext(true); })
+						.Do(_=> { _playerRunDisposables.Clear(); _AtStart.OnNext(true); })
 						.Subscribe(_ => _AtStart.OnCompleted());
 
 		return _AtStart.AsObservable();

@@ -105,7 +105,7 @@ public class PlayerControl : MonoBehaviour, IPlayerControl {
 	}
 
 	private void ActionComplete()	{ 
-		if(ActionState != PlayerActionState.kePlayerDied)
+		if(ActionState != PlayerActionState.kePlayerDied && ActionState != PlayerActionState.kePlayerNone)
 			ActionState = PlayerActionState.kePlayerIdle; 
 	}
 }

@@ -145,6 +145,11 @@ public class PlayerGameData {
 	}
 
 	public void LoadFromCloud(byte[] data) {
+		// A new saved game holds no bytes, and a failed read gives none.
+		if(data == null || data.Length == 0) {
+			return;
+		}
+
 		ByteBuffer bb = new ByteBuffer(data);
 		GameData gd = GameData.GetRootAsGameData(bb);
 
@@ -170,6 +175,7 @@ public class PlayerGameData {
 		_blockAds = gd.State.NoAds;
 		_hasCompletedTutorial = gd.State.Tutorial;
 
+		_ambienceUnlocked.Clear();
 		for(int i = 0; i < gd.State.AmbienceUnlockedLength; i++) {
 			_ambienceUnlocked.Add(gd.State.GetAmbienceUnlocked(i));
 		}

@@ -86,7 +86,7 @@ public class ScoreText : MonoBehaviour {
         gameObject.transform.localScale = new Vector3 (0, 0, 0);
         
         LeanTween.scale (gameObject, Vector3.one, 1).setEaseOutElastic ()
-            .setOnComplete (() => LeanTween.scale (gameObject, Vector3.one, 0.4f).setEaseOutElastic ().setOnComplete (() => {
+            .setOnComplete (() => LeanTween.scale (gameObject, Vector3.zero, 0.4f).setEaseOutElastic ().setOnComplete (() => {
                 gameObject.SetActive (false);
             }).setDelay (0.1f));
 

@@ -167,7 +167,7 @@ public class TutorialController : MonoBehaviour
 		if (start) 
         {
 			_thumbRotationTweens.Add(LeanTween.rotateZ (_leftThumbGO, _leftThumbGO.transform.localRotation.eulerAngles.z + 180, 2.0f).setRepeat(-1));
-			_thumbRotationTweens.Add(LeanTween.rotateZ (_rightThumbGO, _leftThumbGO.transform.localRotation.eulerAngles.z - 180, 2.0f).setRepeat(-1));
+			_thumbRotationTweens.Add(LeanTween.rotateZ (_rightThumbGO, _rightThumbGO.transform.localRotation.eulerAngles.z - 180, 2.0f).setRepeat(-1));
 		}
         else
         {

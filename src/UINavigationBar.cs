@@ -79,9 +79,8 @@ public class UINavigationBar : MonoBehaviour {
             _loginPanel.Show();
             _loginPanel.SetDescription("Login to Google Play Games to access leaderboard.");
             
-            // Each call adds another subscription that is never disposed. Every one of them runs
-            // on each later hide of the login panel.
-            _loginPanel.DidHidePanel.Subscribe(_ => {
+            // Only the next hide of the login panel brings the bar back.
+            _loginPanel.DidHidePanel.First().Subscribe(_ => {
                 Show();
                 _hideShowScreenNavbar.OnNext(true);
             });
@@ -97,7 +96,7 @@ public class UINavigationBar : MonoBehaviour {
             _loginPanel.Show();
             _loginPanel.SetDescription("Login to Google Play Games to access Achievements.");
             
-            _loginPanel.DidHidePanel.Subscribe(_ => {
+            _loginPanel.DidHidePanel.First().Subscribe(_ => {
                 Show();
                 _hideShowScreenNavbar.OnNext(true);
             });
@@ -115,7 +114,7 @@ public class UINavigationBar : MonoBehaviour {
         _settingsPanel.Show();
         Hide(false);
         _hideShowScreenNavbar.OnNext(false);
-        _settingsPanel.DidHidePanel.Subscribe(_ => {
+        _settingsPanel.DidHidePanel.First().Subscribe(_ => {
             // During the tutorial the bar stays hidden after settings closes.
             if (!GlobalGameState.isTutorial) {
                 Show();
@@ -127,7 +126,7 @@ public class UINavigationBar : MonoBehaviour {
         _storePanel.Show();
         Hide(false);
         _hideShowScreenNavbar.OnNext(false);
-        _storePanel.DidHidePanel.Subscribe(_ => {
+        _storePanel.DidHidePanel.First().Subscribe(_ => {
             Show();
             _hideShowScreenNavbar.OnNext(true);
         });

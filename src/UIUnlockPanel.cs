@@ -55,6 +55,7 @@ public class UIUnlockPanel : UIPanel
                 var item = go.GetComponent<CollectablebarItem>();
 
                 go.transform.SetParent(_topbarGO.transform);
+                go.transform.localScale = Vector3.one;
                 _items.Add(item);
             }
         }
@@ -72,6 +73,13 @@ public class UIUnlockPanel : UIPanel
         {
             var req = _ambience.GetItemsToUnlock(i);
             AddRequirement(i, GameHelpers.GetCollectableImage(req.Fruit), req.Count);
+        }
+
+        // Slots past the requirement count are hidden, so no earlier ambience's requirement shows.
+        for(int i = 0; i < _reqImages.Length; ++i)
+        {
+            _reqImages[i].gameObject.SetActive(i < _ambience.ItemsToUnlockLength);
+            _reqText[i].gameObject.SetActive(i < _ambience.ItemsToUnlockLength);
         }
     }
 

@@ -13,6 +13,14 @@ public class JobTests : GameTest
 {
     static Color ColorOf(string name) => Shown(name).GetComponent<Image>().color;
 
+    /// <summary>Counts, from now on, the times the navbar says it is back.</summary>
+    Func<int> NavbarReturns()
+    {
+        var count = 0;
+        S.Navbar.OnHideShowNavbarPanel.Where(shown => shown).Subscribe(_ => count++);
+        return () => count;
+    }
+
     [Fact]
     public void Launch_TheStoryPlaysThenAReturningPlayerGetsTheMenuInTheSavedWorld()
     {
@@ -122,6 +130,7 @@ public class JobTests : GameTest
     public void SignIn_TheCloudSaveIsTakenOnSuccessAndAFailureShowsAnError()
     {
         Menu();
+        Assert.DoesNotContain("Exception", Out.ToString());
         Do("press play", "wait 16");
         Engine.Unload();
         File.Delete(Path.Combine(DataDir, "prefs.txt"));
@@ -143,21 +152,27 @@ public class JobTests : GameTest
     {
         System.Environment.SetEnvironmentVariable("SIGNIN_REFUSE", "offline");
         Menu();
-        Do("press achievements", "wait 1");
+        var returns = NavbarReturns();
+        Do("press leaderboard", "wait 1", "press close", "wait 1", "press achievements", "wait 1");
         Assert.Equal("Login to Google Play Games to access Achievements.", Text("Login Reason"));
         Assert.Null(Shown("Play"));
+        Do("press close", "wait 1", "press leaderboard", "wait 1");
         System.Environment.SetEnvironmentVariable("SIGNIN_REFUSE", null);
         Do("press login", "wait 1");
         Assert.Null(Shown("Login Panel"));
         Assert.NotNull(Shown("Play"));
+        Assert.Equal(3, returns());
         Do("press leaderboard");
         Assert.Contains("[play games] leaderboard LEADERBOARD_ID screen", Out.ToString());
+        Do("press play", "wait 16");
+        Assert.NotEmpty(File.ReadAllBytes(Path.Combine(DataDir, "bunnyRunBlob1.save")));
     }
 
     [Fact]
     public void Settings_TheRemoveAdsMaskShowsWhenAdsAreRemovedAndClosingBringsTheNavbarBack()
     {
         Menu();
+        var returns = NavbarReturns();
         Do("press settings", "wait 1");
         Assert.NotNull(Shown("Settings Panel"));
         Assert.Null(Shown("Remove Ads Mask"));
@@ -167,12 +182,15 @@ public class JobTests : GameTest
         S.Game.GetPlayerGameData().HandleRestore(PurchaseManager.kRemoveAds);
         Do("press settings", "wait 1");
         Assert.NotNull(Shown("Remove Ads Mask"));
+        Do("press close", "wait 1");
+        Assert.Equal(2, returns());
     }
 
     [Fact]
     public void Store_EveryWorldIsListedAndChoosingAnOpenOneSwapsItAndIsRemembered()
     {
         Menu("UnlockAmbienceCount=1", "UnlockAmbience_0=2");
+        var returns = NavbarReturns();
         Do("press store", "wait 1");
         var items = Enumerable.Range(0, 3).Select(i => S.StoreItems.GetChild(i)).ToList();
         Assert.Equal(new[] { "Meadow", "Forest", "Night" }, items.Select(i => i.GetChild(2).GetComponent<Text>().text));
@@ -184,6 +202,8 @@ public class JobTests : GameTest
         Assert.NotNull(Shown("Obstacles forest(Clone)"));
         Assert.DoesNotContain(Engine.Objects, o => o.name == "Environment meadow(Clone)");
         Assert.Equal("2", Pref("CurrentAmbience"));
+        Do("press store", "wait 1", "press close", "wait 1");
+        Assert.Equal(2, returns());
         Do("press play");
         Auto(8);
         Assert.True(S.Game.GetGameStats().ObstaclesClearedCount > 0);
@@ -208,6 +228,7 @@ public class JobTests : GameTest
         Assert.NotNull(Shown("Unlock Panel"));
 
         S.Unlock.Init(S.Game.GetPlayerGameData(), S.Ambience.GetAmbience(0));
+        Assert.Null(Shown("Required 0"));
         Do("press confirm", "wait 0.5");
         Assert.Equal("Congrats! Meadow unlocked...", Text("Toast Message"));
     }
@@ -236,10 +257,10 @@ public class JobTests : GameTest
         Auto(6);
         Do("focus", "wait 0.1");
         Assert.NotNull(Shown("Countdown"));
-        Assert.Equal(ScrollState.eScrollState_Stop, S.Game.GetScrollState());
+        Assert.Equal(ScrollState.eScrollState_Pause, S.Game.GetScrollState());
         Do("wait 3.6");
         Assert.Contains("[sound] countdown", Out.ToString());
-        Assert.Equal(255f, ColorOf("Bulb 2").g);
+        Assert.Equal(1f, ColorOf("Bulb 2").g);
         Do("wait 2");
         Assert.Equal(ScrollState.eScrollState_Play, S.Game.GetScrollState());
         Auto(4);

@@ -92,8 +92,11 @@ namespace GooglePlayGames
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy strategy,
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (!File.Exists(PathOf(filename))) File.WriteAllBytes(PathOf(filename), new byte[0]);
-            UnityEngine.Engine.Later(() => callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename }));
+            UnityEngine.Engine.Later(() =>
+            {
+                if (!File.Exists(PathOf(filename))) File.WriteAllBytes(PathOf(filename), new byte[0]);
+                callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename });
+            });
         }
 
         public void ReadBinaryData(ISavedGameMetadata game, Action<SavedGameRequestStatus, byte[]> callback)

@@ -124,6 +124,7 @@ public static class LeanTween
     public static LTDescr delayedCall(float delay, Action<object> callback) => Add(null, delay, null, Vector3.zero, null).setOnComplete(callback);
 
     public static void cancel(int id) { _tweens.RemoveAll(t => t.id == id); }
+    public static void cancel(GameObject go) { _tweens.RemoveAll(t => t.target == go); }
 
     internal static void Clear() { _tweens.Clear(); }
 

@@ -38,6 +38,12 @@ namespace UniRx
         {
             if (_disposed) return;
             _disposed = true;
+            Clear();
+        }
+
+        /// <summary>Disposes the items and stays open for new ones.</summary>
+        public void Clear()
+        {
             _items.ForEach(d => d.Dispose());
             _items.Clear();
         }
