@@ -26,12 +26,12 @@ public class PlayServicesStorage : MonoBehaviour {
 		return _gameLoaded.AsObservable();
     }
 
-	void Open(string filename)
+	void Open(string filename, Action<SavedGameRequestStatus, ISavedGameMetadata> onOpened = null)
 	{
 		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
 		
 		savedGameClient.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork,
-			ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpened);
+			ConflictResolutionStrategy.UseLongestPlaytime, onOpened ?? OnSavedGameOpened);
 	}
 
 	public void OnSavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata game)
@@ -68,25 +68,24 @@ public class PlayServicesStorage : MonoBehaviour {
 
 	public void Save(byte[] savedData)
 	{
+		// With no saved game open yet, as after a sign-in from the login panel, it is opened first.
+		if (_savedGame == null)
+		{
+			Open(kBlob_1_name, (status, game) => {
+				if (status == SavedGameRequestStatus.Success)
+				{
+					_savedGame = game;
+					Save(savedData);
+				}
+			});
+			return;
+		}
+
 		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
 		
         SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
         builder = builder.WithUpdatedDescription("Saved game at " + DateTime.Now);
         SavedGameMetadataUpdate updatedMetadata = builder.Build();
-
-		// With no saved game open yet, as after a sign-in from the login panel, it is opened first.
-		if (_savedGame == null)
-		{
-			savedGameClient.OpenWithAutomaticConflictResolution(kBlob_1_name, DataSource.ReadCacheOrNetwork,
-				ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => {
-					if (status == SavedGameRequestStatus.Success)
-					{
-						_savedGame = game;
-						Save(savedData);
-					}
-				});
-			return;
-		}
 		
         // commit data in blind to the cloud
         savedGameClient.CommitUpdate(_savedGame, updatedMetadata, savedData, OnSavedGameWritten);
@@ -104,10 +103,9 @@ public class PlayServicesStorage : MonoBehaviour {
 	{
 		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
 		
-		savedGameClient.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork,
-			ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => {
-				if (status == SavedGameRequestStatus.Success)
-					savedGameClient.Delete(game);
-			});
+		Open(filename, (status, game) => {
+			if (status == SavedGameRequestStatus.Success)
+				savedGameClient.Delete(game);
+		});
 	}
 }
