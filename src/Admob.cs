@@ -21,7 +21,7 @@ public class Admob : MonoBehaviour
 	/// This is different to regular banners because you can tweak you look and feel
 	/// /// </summary>
 	private const string kNativeSmallUnit_1 = "YOUR_NATIVE_SMALL_AD_UNIT_ID";
-	private const string kNativeMediumUnity_1 = "YOUR_NATIVE_MEDIUM_AD_UNIT_ID";
+	private const string kNativeMediumUnit_1 = "YOUR_NATIVE_MEDIUM_AD_UNIT_ID";
 	private const string kNativeLargeUnit_1 = "YOUR_NATIVE_LARGE_AD_UNIT_ID";
 
 	/// <summary>
@@ -143,7 +143,7 @@ public class Admob : MonoBehaviour
 		}
 		else if (w >= 280 && h >= 132)
 		{
-			return kNativeMediumUnity_1;
+			return kNativeMediumUnit_1;
 		}
 		else if (w >= 280 && h >= 80)
 		{

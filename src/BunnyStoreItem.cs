@@ -57,13 +57,13 @@ public class BunnyStoreItem : MonoBehaviour
         var previewRT = _previewImage.gameObject.GetComponent<RectTransform>();
 
         var parentRect = gameObject.GetComponent<RectTransform>().rect;
-        var envSIze = envSprite.rect;
-        var newHeight = parentRect.height / envSIze.height * envSIze.width;
-        var ratio = newHeight / envSIze.width;
+        var envSize = envSprite.rect;
+        var newHeight = parentRect.height / envSize.height * envSize.width;
+        var ratio = newHeight / envSize.width;
 
         var diff = (newHeight - parentRect.width) / 2.0f;
 
-        previewRT.sizeDelta = new Vector2(envSIze.width, envSIze.height);
+        previewRT.sizeDelta = new Vector2(envSize.width, envSize.height);
         _previewImage.sprite = envSprite;
         previewRT.localScale = new Vector3(ratio, ratio, ratio);
         previewRT.localPosition = new Vector3(-diff, 0, 0);

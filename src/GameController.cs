@@ -211,7 +211,7 @@ public class GameController : MonoBehaviour
 		_ambManager.OnAmbienceSetup.Subscribe (x => {
 			_ambienceDisposable = new CompositeDisposable();
 			_gameStats.Init(_player.GetPlayerControl(),
-				_obstaclePassedTrigger.OnTriggerExit2DAsObservable().Where(GameHelpers.IsObstactle),
+				_obstaclePassedTrigger.OnTriggerExit2DAsObservable().Where(GameHelpers.IsObstacle),
 				_player.OnHitCollectable,
 				OnLifeLost,
 				_player.GetScrollingMeasurements());

@@ -61,7 +61,7 @@ public class GameHelpers : MonoBehaviour {
 	/// </summary>
 	/// <returns><c>true</c> if coll is obstacle; otherwise, <c>false</c>.</returns>
 	/// <param name="coll">Coll.</param>
-	public static bool IsObstactle(Collider2D coll)
+	public static bool IsObstacle(Collider2D coll)
 	{
 		return coll.gameObject.layer == _instance._obstacleLayerID;
 	}

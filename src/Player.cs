@@ -136,7 +136,7 @@ public class Player : MonoBehaviour {
 		
 		_stopScrollingTrigger
 			.OnTriggerEnter2DAsObservable()
-				.Where(IsTragetLayer)
+				.Where(IsTargetLayer)
 				.First()
 					.Subscribe(col=> { 
 						_playerRunDisposables.Clear(); 
@@ -145,12 +145,12 @@ public class Player : MonoBehaviour {
 					}).AddTo(this);
 	}
 
-	private bool IsTragetLayer(Collider2D c) {
+	private bool IsTargetLayer(Collider2D c) {
 		return c.gameObject.layer == gameObject.layer;
 	}
 
 	public IObservable<bool> ScrollToStart() {
-		Subject<bool> _AtStart = new Subject<bool>();
+		Subject<bool> atStart = new Subject<bool>();
 		_objectScrolling.SetScrollState(ScrollState.eScrollState_Play);
 		_playerControl.Run();
 		
@@ -158,10 +158,10 @@ public class Player : MonoBehaviour {
 			.OnTriggerExit2DAsObservable()
 				.Where(x=> x.gameObject.layer == this.gameObject.layer)
 					.First()
-						.Do(_=> { _playerRunDisposables.Clear(); _AtStart.OnNext(true); })
-						.Subscribe(_ => _AtStart.OnCompleted());
+						.Do(_=> { _playerRunDisposables.Clear(); atStart.OnNext(true); })
+						.Subscribe(_ => atStart.OnCompleted());
 
-		return _AtStart.AsObservable();
+		return atStart.AsObservable();
 	}
 
 	void StartObstacleScrolling() {

@@ -20,7 +20,7 @@ public class PlayerGameData {
 	const string kBlockAds = "BlockAds";
 	const string kCurrentAmbience = "CurrentAmbience";
 
-	private bool _noCouldSave = false;
+	private bool _noCloudSave = false;
 
 	private ulong _totalJumps = 0;
 	public ulong TotalJumps { get{ return _totalJumps; } set {} }
@@ -92,14 +92,14 @@ public class PlayerGameData {
 		_currentAmbienceId = ambienceId;
 		PlayerPrefs.SetInt(kCurrentAmbience, (int)_currentAmbienceId);
 		PlayerPrefs.Save();
-		TryCloudSave(_noCouldSave);
+		TryCloudSave(_noCloudSave);
 	}
 
 	public void UpdatePlayerStats(GameStats stats, bool isLocal) {
 		_totalJumps += stats.Jumps;
 		_totalDigs += stats.Digs;
 		_totalHits += stats.Hits;
-		_noCouldSave = isLocal;
+		_noCloudSave = isLocal;
 
 		ulong d = (ulong)Mathf.RoundToInt(stats.Distance);	
 		_totalDistance += d;
@@ -245,7 +245,7 @@ public class PlayerGameData {
 
 		PlayerPrefs.Save();
 
-		TryCloudSave(_noCouldSave);
+		TryCloudSave(_noCloudSave);
 	}
 
 	public void HandlePurchase(string id) {
@@ -256,7 +256,7 @@ public class PlayerGameData {
 
 		PlayerPrefs.Save();
 
-		TryCloudSave(_noCouldSave);
+		TryCloudSave(_noCloudSave);
 	}
 
 	public void HandleRestore(string id) {

@@ -43,7 +43,7 @@ public class Rabbit : MonoBehaviour
         get
         {
             return _onHitObstacle.AsObservable()
-                .Where(GameHelpers.IsObstactle);
+                .Where(GameHelpers.IsObstacle);
         }
         set { }
     }

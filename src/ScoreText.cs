@@ -17,7 +17,7 @@ public class ScoreText : MonoBehaviour {
     [SerializeField]
     Image _bgImage;
 
-    RectTransform _txtTranform, _icnTranform, _bgTranform;
+    RectTransform _txtTransform, _icnTransform, _bgTransform;
     Func<Sprite> _getSprite;
     
     [SerializeField]
@@ -28,9 +28,9 @@ public class ScoreText : MonoBehaviour {
     /// adds new subscriptions to both streams.
     /// </summary>
     public void Init (IObservable<ulong> updateScore, IObservable<bool> gameStateChanged, Func<Sprite> getSprite = null) {
-        _txtTranform = _txt.gameObject.GetComponent<RectTransform> ();
-        _icnTranform = _icon.gameObject.GetComponent<RectTransform> ();
-        if (_bgImage != null) _bgTranform = _bgImage.gameObject.GetComponent<RectTransform> ();
+        _txtTransform = _txt.gameObject.GetComponent<RectTransform> ();
+        _icnTransform = _icon.gameObject.GetComponent<RectTransform> ();
+        if (_bgImage != null) _bgTransform = _bgImage.gameObject.GetComponent<RectTransform> ();
         
         _getSprite = getSprite;
 
@@ -43,17 +43,17 @@ public class ScoreText : MonoBehaviour {
 
     public void SetDrag (IObservable<int> dragEvent, float dragDistance) {
         dragEvent.Subscribe (x => {
-            DragOnHit (_txtTranform, dragDistance, x);
-            DragOnHit (_icnTranform, dragDistance, x);
-            if (_bgTranform != null) DragOnHit (_bgTranform, dragDistance, x);
+            DragOnHit (_txtTransform, dragDistance, x);
+            DragOnHit (_icnTransform, dragDistance, x);
+            if (_bgTransform != null) DragOnHit (_bgTransform, dragDistance, x);
         });
     }
     void StartGame () {
         _txt.text = "0";
 
-        _txtTranform.offsetMin = Vector2.zero;
-        _icnTranform.offsetMin = Vector2.zero;
-        if (_bgTranform != null) _bgTranform.offsetMin = Vector2.zero;
+        _txtTransform.offsetMin = Vector2.zero;
+        _icnTransform.offsetMin = Vector2.zero;
+        if (_bgTransform != null) _bgTransform.offsetMin = Vector2.zero;
 
         // With _showAlways off, the display stays hidden here and only pops up briefly on each
         // score change.
@@ -65,7 +65,7 @@ public class ScoreText : MonoBehaviour {
         // Slides all offsets from the text's current x back to 0, then shrinks to zero scale and
         // deactivates.
         if (_showAlways)
-            LeanTween.value (_txtTranform.offsetMin.x, 0, 0.5f)
+            LeanTween.value (_txtTransform.offsetMin.x, 0, 0.5f)
                 .setOnUpdate (ResetPosition)
                 .setEaseInCubic ().setOnComplete (() => {
                     LeanTween.scale (gameObject, Vector3.zero, 0.3f).setEaseOutElastic ().setOnComplete (Hide);
@@ -119,7 +119,7 @@ public class ScoreText : MonoBehaviour {
     }
 
     void DragOnHit (RectTransform rt, float distance, int life) {
-        _icnTranform.offsetMin = new Vector2 (_icnTranform.offsetMin.x - distance, _icnTranform.offsetMin.y);
+        _icnTransform.offsetMin = new Vector2 (_icnTransform.offsetMin.x - distance, _icnTransform.offsetMin.y);
         // The target grows with life. For example, distance 20 and life 2 give an offset of -60.
         LeanTween.value (rt.offsetMin.x, -distance * (life + 1), 0.3f).setOnUpdate (
             (float y) => rt.offsetMin = new Vector2 (y, rt.offsetMin.y)
@@ -127,9 +127,9 @@ public class ScoreText : MonoBehaviour {
     }
 
     void ResetPosition (float x) {
-        _txtTranform.offsetMin = new Vector2 (x, _txtTranform.offsetMin.y);
-        _icnTranform.offsetMin = new Vector2 (x, _txtTranform.offsetMin.y);
-        if (_bgTranform != null) _bgTranform.offsetMin = new Vector2 (x, _txtTranform.offsetMin.y);
+        _txtTransform.offsetMin = new Vector2 (x, _txtTransform.offsetMin.y);
+        _icnTransform.offsetMin = new Vector2 (x, _txtTransform.offsetMin.y);
+        if (_bgTransform != null) _bgTransform.offsetMin = new Vector2 (x, _txtTransform.offsetMin.y);
     }
 
     void Awake () {
