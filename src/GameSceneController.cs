@@ -160,7 +160,7 @@ public class GameSceneController : MonoBehaviour {
     }
 
     private void SetupOneSignal() {
-        OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID")
+        OneSignal.StartInit(GameConstants.kOneSignalAppId)
            .HandleNotificationOpened(HandleNotificationOpened)
            .EndInit();
     }

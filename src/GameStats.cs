@@ -168,7 +168,7 @@ public class GameStats {
     
     private ulong AddCollection(string name) {
         var index = GameHelpers.GetCollectableIndexForName(name);
-        _collectables[index] = _collectables[index] += 1;
+        _collectables[index] += 1;
         return _collectables[index];
     }
 

@@ -67,33 +67,31 @@ public class PlayServicesAchievements : MonoBehaviour, IAchievements {
     {
         for (AchievementType i = AchievementType.keNavigation; i < AchievementType.keObstaclesClearedMax; ++i)
         {
-            UpdateClearedAchievement(i, (UInt64)(data.TotalObstaclesClearedCount + s.ObstaclesClearedCount), GetRequiredCount(i));
+            UpdateClearedAchievement(i, data.TotalObstaclesClearedCount + s.ObstaclesClearedCount, GetRequiredCount(i));
             yield return new WaitForSeconds(0.1f);
         }
 
         for (AchievementType i = AchievementType.kePersistent; i < AchievementType.keObstaclesHitMax; ++i)
         {
-            UpdateClearedAchievement(i, (UInt64)(data.TotalHits + s.Hits), GetRequiredCount(i));
+            UpdateClearedAchievement(i, data.TotalHits + s.Hits, GetRequiredCount(i));
             yield return new WaitForSeconds(0.1f);
         }
 
         for (AchievementType i = AchievementType.keTraining; i < AchievementType.keDigMax; ++i)
         {
-            UpdateClearedAchievement(i, (UInt64)(data.TotalDigs + s.Digs), GetRequiredCount(i));
+            UpdateClearedAchievement(i, data.TotalDigs + s.Digs, GetRequiredCount(i));
             yield return new WaitForSeconds(0.1f);
         }
 
         for (AchievementType i = AchievementType.kePractice; i < AchievementType.keJumpMax; ++i)
         {
-            UpdateClearedAchievement(i, (UInt64)(data.TotalJumps + s.Jumps), GetRequiredCount(i));
+            UpdateClearedAchievement(i, data.TotalJumps + s.Jumps, GetRequiredCount(i));
             yield return new WaitForSeconds(0.1f);
         }
 
         float inc = 0f;
         for (AchievementType i = AchievementType.keQuickDash; i < AchievementType.keRunMax; ++i )
         {
-            inc = 0f;
-
             // get % increment
             inc = GetRunAchievementInc(i, data);
 
@@ -104,7 +102,7 @@ public class PlayServicesAchievements : MonoBehaviour, IAchievements {
                 inc = 100;
             }
 
-            GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(GetAchievementID(i), (int)Mathf.RoundToInt(inc), param => { });
+            GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(GetAchievementID(i), Mathf.RoundToInt(inc), param => { });
             yield return new WaitForSeconds(0.1f);
         }
     }

@@ -221,7 +221,7 @@ public class TutorialController : MonoBehaviour
             _leftArrow2GO.transform.position = _leftArrow2Pos;
         } else
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < _arrowTweens.Length; i++)
             {
                 LeanTween.cancel(_arrowTweens[i].id);
             }
@@ -387,7 +387,7 @@ public class TutorialController : MonoBehaviour
 	private void FilterObstacles()
     {
 		string tag = string.Empty;
-		if (_tutorialStep == 6) {
+		if (_tutorialStep == (int)TutorialStep.keJumpTest) {
 			tag = kJumpObstacleTag;
 		} else {
 			tag = kSlideObstacleTag;
