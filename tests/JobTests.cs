@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of ../shared/JOBS.md, through the scene as the example host builds it.</summary>
+/// <summary>One test for each thing the game offers, through the scene as the example host builds it.</summary>
 public class JobTests : GameTest
 {
     static Color ColorOf(string name) => Shown(name).GetComponent<Image>().color;
