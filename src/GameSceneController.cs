@@ -219,7 +219,6 @@ public class GameSceneController : MonoBehaviour {
 
         
         _lifeSlots.gameObject.SetActive(false);
-        var zoomDelay = _revivalChanceUsed ? 0f : 0.5f;
         _camCtrl.ReverseHitDrag().Subscribe(_ => {
             _camCtrl.ZoomIn().Subscribe();
             _gameStateChanged.OnNext(false);

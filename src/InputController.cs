@@ -11,8 +11,8 @@ public class InputController : MonoBehaviour {
 	void Start () {
 		TouchController tc = GetComponent<TouchController>();
 		tc.GetTwoTouchObservable().Subscribe().AddTo(this);
-		tc.OnPinchGesture.Subscribe(type => {
-			if (type) {
+		tc.OnPinchGesture.Subscribe(pinchIn => {
+			if (pinchIn) {
 				Jump();
 			} else {
 				Slide();

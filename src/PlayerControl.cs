@@ -40,11 +40,11 @@ public class PlayerControl : MonoBehaviour, IPlayerControl {
 
 		ActionState = PlayerActionState.kePlayerJumping;
 
-		LTDescr tween = LeanTween.moveY(gameObject, _flyingHeight + _jumpDistance, _jumpTime / 2.0f)
+		LeanTween.moveY(gameObject, _flyingHeight + _jumpDistance, _jumpTime / 2.0f)
 			.setOnComplete(_=> {
-			LTDescr finalTween = LeanTween.moveY(gameObject, _flyingHeight, _jumpTime / 2.0f)
+			LeanTween.moveY(gameObject, _flyingHeight, _jumpTime / 2.0f)
 				.setEase(_jumpEndEaseType).setDelay(_flyTime)
-					.setOnComplete(__ => ActionComplete());;
+					.setOnComplete(__ => ActionComplete());
 			}).setEase(_jumpStartEaseType);
 	}
 
@@ -57,11 +57,11 @@ public class PlayerControl : MonoBehaviour, IPlayerControl {
 
 		ActionState = PlayerActionState.kePlayerSliding;
 		
-		LTDescr tween = LeanTween.moveY(gameObject, _flyingHeight - _jumpDistance, _jumpTime / 2.0f)
+		LeanTween.moveY(gameObject, _flyingHeight - _jumpDistance, _jumpTime / 2.0f)
 			.setOnComplete(_=> {
-			LTDescr finalTween = LeanTween.moveY(gameObject, _flyingHeight, _jumpTime / 2.0f)
+			LeanTween.moveY(gameObject, _flyingHeight, _jumpTime / 2.0f)
 				.setEase(_jumpEndEaseType).setDelay(_flyTime)
-					.setOnComplete(__ => ActionComplete());;
+					.setOnComplete(__ => ActionComplete());
 			}).setEase(_jumpStartEaseType);
 	}
 

@@ -15,9 +15,9 @@ public class SpeedManager
     {
         _gameCtrl = gameCtrl;
 
-        _gameCtrl.GetGameStats().OnObstacleClearCountUpdated.Subscribe( _ =>
+        _gameCtrl.GetGameStats().OnObstacleClearCountUpdated.Subscribe( clearCount =>
         {
-		    if(GameConstants.kBaseMaxSpeed >= _gameCtrl.CurrentSpeed && _nextSpeedIncMilestone > 0 && _ >= _nextSpeedIncMilestone)
+		    if(GameConstants.kBaseMaxSpeed >= _gameCtrl.CurrentSpeed && _nextSpeedIncMilestone > 0 && clearCount >= _nextSpeedIncMilestone)
 		    {
 			    _gameCtrl.IncrementSpeed (1.0f);
 			    _speedStep ++;
@@ -25,8 +25,8 @@ public class SpeedManager
 		    }
         });
 
-        gameStateChanged.Subscribe(_ =>{
-		    if (_)
+        gameStateChanged.Subscribe(started =>{
+		    if (started)
             {
 			    _speedStep = 0;
                 OnSpeedIncMilestoneReached();

@@ -25,10 +25,10 @@ public class TextureScrolling : Scrolling
 	{
 		if (ScrollState.eScrollState_Normal == GetScrollState())
 		{
-			var speed = GetScrollExtents();
+			var extents = GetScrollExtents();
 			// The offset wraps within the x extent. For example, offset 0.9 at speed 20 with step
 			// 0.1 becomes 1.0, which wraps to 0 for extent 1.
-			var finalXPos = Mathf.Repeat(_scrollOffset.x + (GetScrollSpeed() / kSpeedCorrection) * Time.smoothDeltaTime, speed.x);
+			var finalXPos = Mathf.Repeat(_scrollOffset.x + (GetScrollSpeed() / kSpeedCorrection) * Time.smoothDeltaTime, extents.x);
 
 			_scrollOffset.Set(finalXPos, _scrollOffset.y);
 			_material.SetTextureOffset(kTexName, _scrollOffset);	
